@@ -66,7 +66,7 @@ namespace Galvetix
             // Relies on conversions between Unit and string defined on Unit, so the unit
             // round-trips through its text form when serialized.
             get { return this.Unit; }
-            set { this.Unit = value; }
+            set { this.Unit = (Unit)value; }
         }
 
         /// <summary>
@@ -627,10 +627,9 @@ namespace Galvetix
         {
             if (x.Unit == null)
             {
-                // The unit of y is kept unchanged rather than inverted when x has no unit.
                 return y.Unit == null
                     ? new Measure<T>(Operator<T>.Divide.Invoke(x.Value, y.Value))
-                    : new Measure<T>(Operator<T>.Divide.Invoke(x.Value, y.Value), y.Unit);
+                    : new Measure<T>(Operator<T>.Divide.Invoke(x.Value, y.Value), Unit.Reverse(y.Unit));
             }
 
             if (y.Unit == null)

@@ -28,7 +28,7 @@ namespace Galvetix
         {
             int occurrence = 0;
 
-            while (occurrences == 0 || occurrence < occurrences)
+            while (occurrences == 0 || occurrences == -1 || occurrence < occurrences)
             {
                 OccurrenceSchedule nextSchedule = GetNextSchedule(now);
 
@@ -64,6 +64,23 @@ namespace Galvetix
         }
 
         protected abstract DateTime GetNextDateTime(DateTime now);
+
+        /// <summary>
+        /// The first local date and time strictly after now that falls at the time of day on a day
+        /// that occursOn accepts.
+        /// </summary>
+        protected static DateTime GetNextTimeOfDay(DateTime now, TimeSpan timeOfDay, Func<DateTime, bool> occursOn)
+        {
+            DateTime localNow = now.AsLocalTime();
+            for (DateTime day = localNow.Date; ; day = day.AddDays(1))
+            {
+                DateTime next = day.Add(timeOfDay);
+                if (next > localNow && occursOn(day))
+                {
+                    return next;
+                }
+            }
+        }
 
         /// <summary>
         ///   Initializes a new instance of the <see cref = "Recurrence" /> class.

@@ -498,7 +498,7 @@ namespace Galvetix
             return Multiply(x, inversedY);
         }
 
-        private static Unit Reverse(Unit unit)
+        internal static Unit Reverse(Unit unit)
         {
             if (unit == null)
             {
@@ -549,13 +549,14 @@ namespace Galvetix
                     continue;
                 }
 
+                var unitExponentMatch = innerUnitMatch;
                 innerUnitMatch = Regex.Match(innerUnitName.Trim(), Unit.PrefixUnitExponentPattern);
 
                 if (!innerUnitMatch.Success)
                 {
-                    // Text the prefix pattern cannot match is kept as the name with no prefix and
-                    // exponent 1.
-                    innerUnits.Add(new Unit(UnitPrefixes.Default, innerUnitName, 1));
+                    // Text the prefix pattern cannot match has no prefix; its name and exponent are
+                    // those the unit pattern found, so "s2" is s squared.
+                    innerUnits.Add(new Unit(UnitPrefixes.Default, unitExponentMatch.Groups["Unit"].Value, unitExponentMatch.Groups["Exponent"].Value.Length > 0 ? int.Parse(unitExponentMatch.Groups["Exponent"].Value) : 1));
                     continue;
                 }
 

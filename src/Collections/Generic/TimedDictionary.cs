@@ -87,18 +87,18 @@ namespace Galvetix.Collections.Generic
             if (timeout < TimeSpan.Zero)
             {
                 string message = String.Format(Resources.ArgumentOutOfRange_MustBePositive, "timeout");
-                throw new ArgumentOutOfRangeException(message, "timeout");
+                throw new ArgumentOutOfRangeException("timeout", message);
             }
             if (period < TimeSpan.Zero)
             {
                 string message = String.Format(Resources.ArgumentOutOfRange_MustBePositive, "period");
-                throw new ArgumentOutOfRangeException(message, "period");
+                throw new ArgumentOutOfRangeException("period", message);
             }
             // Disposing is refused unless TValue is IDisposable, so every later dispose path can
             // rely on the values being disposable.
             if (isDisposingValues && !typeof(IDisposable).IsAssignableFrom(typeof(TValue)))
             {
-                string message = Resources.Argument_IDisposableNotFound;
+                string message = String.Format(Resources.Argument_IDisposableNotFound, typeof(TValue));
                 throw new ArgumentException(message, "isDisposingValues");
             }
             if (dictionary == null)
@@ -700,8 +700,7 @@ namespace Galvetix.Collections.Generic
 
         bool IDictionary.IsReadOnly
         {
-            // Reports read-only here although Add, Remove and the indexer all change the contents.
-            get { return true; }
+            get { return false; }
         }
 
         ICollection IDictionary.Keys

@@ -143,6 +143,18 @@ namespace Galvetix.Data.Edm
         /// <summary>
         /// Initializes a new instance.
         /// </summary>
+        public AuditEntity()
+            : this(CurrentChangeTracking) { }
+
+        /// <summary>
+        /// Initializes a new instance.
+        /// </summary>
+        public AuditEntity(ChangeTracking changeTracking)
+            : this(CurrentPersistChange ?? PersistChange.Insert, changeTracking) { }
+
+        /// <summary>
+        /// Initializes a new instance.
+        /// </summary>
         public AuditEntity(PersistChange persistChange)
             : this(persistChange, CurrentChangeTracking) { }
 

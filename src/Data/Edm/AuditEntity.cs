@@ -156,6 +156,12 @@ namespace Galvetix.Data.Edm {
     }
 
     /// <summary>Initializes a new instance of the <see cref="AuditEntity{TId, TCreatedBy, TCreatedOn, TUpdatedBy, TUpdatedOn, TDeletedBy, TDeletedOn}" /> class.</summary>
+    public AuditEntity() : this(CurrentChangeTracking) { }
+
+    /// <summary>Initializes a new instance of the <see cref="AuditEntity{TId, TCreatedBy, TCreatedOn, TUpdatedBy, TUpdatedOn, TDeletedBy, TDeletedOn}" /> class.</summary>
+    public AuditEntity(ChangeTracking changeTracking) : this(CurrentPersistChange ?? PersistChange.Insert, changeTracking) { }
+
+    /// <summary>Initializes a new instance of the <see cref="AuditEntity{TId, TCreatedBy, TCreatedOn, TUpdatedBy, TUpdatedOn, TDeletedBy, TDeletedOn}" /> class.</summary>
     public AuditEntity(PersistChange persistChange) : this(persistChange, CurrentChangeTracking) { }
 
     /// <summary>Initializes a new instance of the <see cref="AuditEntity{TId, TCreatedBy, TCreatedOn, TUpdatedBy, TUpdatedOn, TDeletedBy, TDeletedOn}" /> class.</summary>

@@ -65,6 +65,16 @@ namespace Galvetix.Data.Edm
             }
         }
 
+        public CreateEntity()
+            : this(PersistEntity.CurrentChangeTracking)
+        {
+        }
+
+        public CreateEntity(ChangeTracking changeTracking)
+            : this(PersistEntity.CurrentPersistChange ?? PersistChange.Insert, changeTracking)
+        {
+        }
+
         /// <summary>
         /// Change tracking is read from PersistEntity.CurrentChangeTracking at construction time,
         /// not later.

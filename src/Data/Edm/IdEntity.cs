@@ -12,6 +12,16 @@ namespace Galvetix.Data.Edm
         /// </summary>
         protected TId _id;
 
+        public IdEntity()
+            : this(CurrentChangeTracking)
+        {
+        }
+
+        public IdEntity(ChangeTracking changeTracking)
+            : this(CurrentPersistChange ?? PersistChange.Insert, changeTracking)
+        {
+        }
+
         public IdEntity(PersistChange persistChange)
             : this(persistChange, CurrentChangeTracking)
         {

@@ -14,7 +14,7 @@ namespace System.Collections.Generic
         {
             if (source == null || action == null)
             {
-                throw new ArgumentNullException(source == null ? "action" : "source");
+                throw new ArgumentNullException(source == null ? "source" : "action");
             }
 
             foreach (TSource current in source)
