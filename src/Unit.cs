@@ -355,10 +355,11 @@ namespace Galvetix
 
             List<Unit> units = new List<Unit>();
 
-            // Like terms with the same prefix add their exponents: m2 × m gives m3.
+            // Like terms with the same prefix add their exponents: m2 × m gives m3; the empty
+            // numerator of "/s" stays exponent 1.
             if (Equals(x, y, UnitFields.Prefix | UnitFields.Name))
             {
-                units.Add(new Unit(x.Prefix, x.Name, x.Exponent + y.Exponent));
+                units.Add(new Unit(x.Prefix, x.Name, x.Name == string.Empty ? 1 : x.Exponent + y.Exponent));
             }
 
             // A numerator of x that matches a denominator of y cancels: m × (1/m) leaves nothing,
@@ -478,8 +479,9 @@ namespace Galvetix
                 units.AddRange(inner.OrderBy(iu => iu.Name));
             }
 
-            // Everything cancelled, so a dimensionless result comes back as null.
-            if (units.Count == 0)
+            // Everything cancelled, or only the empty numerator is left, so a dimensionless result
+            // comes back as null.
+            if (units.Count == 0 || (units.Count == 1 && units[0].Name == string.Empty))
             {
                 return null;
             }
@@ -515,10 +517,12 @@ namespace Galvetix
             else if (units.Count > 1)
             {
                 // Swaps the numerator with the first denominator, so m/s becomes s/m; only the
-                // first denominator moves, and the rest stay denominators.
+                // first denominator moves, and the rest stay denominators. An empty numerator is
+                // dropped, so "/s" becomes s.
                 Unit temporary = units[0];
                 units[0] = units[1];
                 units[1] = temporary;
+                units.RemoveAll(match => match.Name == string.Empty);
                 return new Unit(units);
             }
             else

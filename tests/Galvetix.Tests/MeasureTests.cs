@@ -33,6 +33,18 @@ namespace Galvetix.Tests
         }
 
         [Fact]
+        public void InvertedUnitsKeepTheEmptyNumeratorOut()
+        {
+            Assert.Equal("5 s", Print(new Measure<double>(10) / new Measure<double>(2, "/s")));
+            Assert.Equal("5 m", Print(new Measure<double>(10, "m/s") / new Measure<double>(2, "/s")));
+            Assert.Equal("6 /s2", Print(new Measure<double>(3, "/s") * new Measure<double>(2, "/s")));
+            Assert.Null((new Measure<double>(10, "/s") * new Measure<double>(2, "s")).Unit);
+            var cancelled = new Measure<double>(3, "m") * new Measure<double>(2, "/m");
+            Assert.Null(cancelled.Unit);
+            Assert.Equal(new Measure<double>(6), cancelled);
+        }
+
+        [Fact]
         public void MultipliesUnitsWithExponents()
         {
             Assert.Equal("20 m/s", Print(new Measure<double>(10, "m/s2") * new Measure<double>(2, "s")));
