@@ -156,10 +156,11 @@ namespace Galvetix
             string unit = this.Unit == null ? string.Empty : this.Unit.ToString();
 
             // ensure the instance value is formattable:
-            if (!typeof(IFormattable).IsAssignableFrom(typeof(T)))
+            if (!typeof(IFormattable).IsAssignableFrom(Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T)))
             {
                 // Checked at call time rather than by a type constraint, so a T without
-                // IFormattable fails only when this overload is used.
+                // IFormattable fails only when this overload is used; a nullable T is checked by
+                // its underlying type.
                 throw new InvalidOperationException(string.Format(
                     "The type {0} does not implement the {1} interface.", typeof(T).Name, typeof(IFormattable).FullName));
             }
@@ -296,9 +297,12 @@ namespace Galvetix
             }
 
             // The factor is 10 raised to the prefix gap times the unit exponent; moving 2 km² to
-            // metres uses 10^((3-0)*2), giving 2,000,000 m².
-            T value = Operator<T>.Multiply.Invoke(this.Value,
-                ChangeType(Math.Pow(10d, (this.Unit.Prefix.Exponent - prefix.Exponent) * (double)this.Unit.Exponent)));
+            // metres uses 10^((3-0)*2), giving 2,000,000 m². A factor below one divides by its
+            // inverse, so an integer value does not become zero.
+            double power = (this.Unit.Prefix.Exponent - prefix.Exponent) * (double)this.Unit.Exponent;
+            T value = power < 0
+                ? Operator<T>.Divide.Invoke(this.Value, ChangeType(Math.Pow(10d, -power)))
+                : Operator<T>.Multiply.Invoke(this.Value, ChangeType(Math.Pow(10d, power)));
 
             // Only the prefix changes; name, exponent and inner unit are kept.
             return new Measure<T>(value, new Unit(prefix, this.Unit.Name, this.Unit.Exponent, this.Unit.InnerUnit));
@@ -340,9 +344,11 @@ namespace Galvetix
             }
 
             // The exponent difference runs the other way round from ScaleTo because an inner unit
-            // sits in the denominator of the compound unit.
-            T value = Operator<T>.Multiply.Invoke(this.Value,
-                ChangeType(Math.Pow(10d, (prefix.Exponent - innerUnit.Prefix.Exponent) * (double)innerUnit.Exponent)));
+            // sits in the denominator of the compound unit; a factor below one divides by its inverse.
+            double power = (prefix.Exponent - innerUnit.Prefix.Exponent) * (double)innerUnit.Exponent;
+            T value = power < 0
+                ? Operator<T>.Divide.Invoke(this.Value, ChangeType(Math.Pow(10d, -power)))
+                : Operator<T>.Multiply.Invoke(this.Value, ChangeType(Math.Pow(10d, power)));
 
             // Only the matched inner unit is replaced; all other units keep their position and
             // prefix.

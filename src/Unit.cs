@@ -385,7 +385,8 @@ namespace Galvetix
             Unit xInnerUnitWithSameName = x.InnerUnits.Where(xiu => Equals(xiu, y, UnitFields.Prefix | UnitFields.Name)).FirstOrDefault();
             if (xInnerUnitWithSameName == null)
             {
-                if (!units.Exists(match => string.Equals(match.Name, y.Name, StringComparison.InvariantCulture)))
+                // Only the combined term, with y's prefix and name, keeps y out, so km × m does not drop m.
+                if (!units.Exists(match => Equals(match, y, UnitFields.Prefix | UnitFields.Name)))
                 {
                     units.Add(new Unit(y.Prefix, y.Name, y.Exponent));
                 }
@@ -546,6 +547,13 @@ namespace Galvetix
             foreach(string innerUnitName in innerUnitNames)
             {
                 var innerUnitMatch = Regex.Match(innerUnitName.Trim(), Unit.UnitExponentPattern);
+                // An exponent of zero, or one too large for an int, is no valid unit.
+                int parsedExponent;
+                if (innerUnitMatch.Groups["Exponent"].Length > 0 && !(int.TryParse(innerUnitMatch.Groups["Exponent"].Value, out parsedExponent) && parsedExponent > 0))
+                {
+                    return false;
+                }
+
                 // A registered whole name wins over a prefix reading and keeps the default prefix.
                 if (innerUnitMatch.Success && innerUnitMatch.Groups["Unit"].Length > 0 && Unit.UnitNames.Contains(innerUnitMatch.Groups["Unit"].Value, StringComparer.InvariantCultureIgnoreCase))
                 {

@@ -24,6 +24,7 @@ namespace Galvetix.Tests
             Assert.Equal("800 m", Print(km - m));
             Assert.Equal("200000 m2", Print(km * m));
             Assert.Equal("5 km/h", Print(new Measure<double>(10, "km") / new Measure<double>(2, "h")));
+            Assert.Equal("4 m/ms", (new Measure<int>(3, "km/s") + new Measure<int>(1, "m/ms")).ToString(CultureInfo.InvariantCulture));
         }
 
         [Fact]
@@ -71,6 +72,7 @@ namespace Galvetix.Tests
         public void FormatsValueWithCulture()
         {
             Assert.Equal("1.50 km", new Measure<double>(1.5, "km").ToString("0.00", CultureInfo.InvariantCulture));
+            Assert.Equal("1.50 km", new Measure<double?>(1.5, "km").ToString("0.00", CultureInfo.InvariantCulture));
         }
 
         [Fact]
