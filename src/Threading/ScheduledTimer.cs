@@ -87,16 +87,24 @@ namespace Galvetix.Threading
             try
             {
                 var watch = Stopwatch.StartNew();
-                this.Action(state);
+                // A failed run is traced and still counts, so the timer is re-armed below.
+                try
+                {
+                    this.Action(state);
 
-                Trace.TraceInformation("{0} of {1} {2} Completed in {3}", this.Occurrences == 0 ? "Occurrence" : string.Format("Occurrence {0}", this.NextOccurrence), this.ToString(), this.NextSchedule.ToString(), watch.Elapsed);
+                    Trace.TraceInformation("{0} of {1} {2} Completed in {3}", this.Occurrences == 0 ? "Occurrence" : string.Format("Occurrence {0}", this.NextOccurrence), this.ToString(), this.NextSchedule.ToString(), watch.Elapsed);
+                }
+                catch (Exception ex)
+                {
+                    Trace.TraceError("{0} of {1} {2} failed due to the error after:\r\n{3}", this.Occurrences == 0 ? "Occurrence" : string.Format("Occurrence {0}", this.NextOccurrence), this.ToString(), this.NextSchedule.ToString(), ex.ToString());
+                }
+
                 // With unlimited runs the counter stays 0, and 0 > 0 is false, so the else branch
                 // always reschedules.
                 int nextOccurrence = this.Occurrences == 0 ? this.NextOccurrence : (this.NextOccurrence + 1);
                 // With 3 occurrences, after run 3 nextOccurrence is 4 > 3, so the timer is parked.
                 if (nextOccurrence > this.Occurrences)
                 {
-                    this.NextOccurrence = 0;
                     this.NextSchedule = default(OccurrenceSchedule);
                     if (this.Timer != null && !this.Disposed)
                     {
@@ -105,6 +113,8 @@ namespace Galvetix.Threading
                         this.Timer.Change(this.Infinite, this.Infinite);
                         Trace.TraceInformation("No more occurrence to schedule on {0} after occurrence {1}", this.ToString(), this.NextOccurrence);
                     }
+
+                    this.NextOccurrence = 0;
                 }
                 else
                 {

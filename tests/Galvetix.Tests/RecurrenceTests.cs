@@ -90,12 +90,15 @@ namespace Galvetix.Tests
         public void ScheduledTimerRunsItsActionForEachOccurrence()
         {
             int calls = 0;
+            int failedCalls = 0;
             using (new ScheduledTimer(state => Interlocked.Increment(ref calls), new PeriodRecurrence(TimeSpan.FromMilliseconds(100)), default(DateTime), 3))
+            using (new ScheduledTimer(state => { Interlocked.Increment(ref failedCalls); throw new InvalidOperationException(); }, new PeriodRecurrence(TimeSpan.FromMilliseconds(100)), default(DateTime), 3))
             {
                 Thread.Sleep(2000);
             }
 
             Assert.Equal(3, calls);
+            Assert.Equal(3, failedCalls);
         }
     }
 }
