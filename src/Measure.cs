@@ -344,7 +344,8 @@ namespace Galvetix
             }
 
             // The exponent difference runs the other way round from ScaleTo because an inner unit
-            // sits in the denominator of the compound unit; a factor below one divides by its inverse.
+            // sits in the denominator of the compound unit; a factor below one divides by its
+            // inverse.
             double power = (prefix.Exponent - innerUnit.Prefix.Exponent) * (double)innerUnit.Exponent;
             T value = power < 0
                 ? Operator<T>.Divide.Invoke(this.Value, ChangeType(Math.Pow(10d, -power)))
