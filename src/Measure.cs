@@ -272,6 +272,17 @@ namespace Galvetix
             return (T)Convert.ChangeType(value, maybeNullabe == null ? typeof(T) : maybeNullabe, CultureInfo.InvariantCulture);
         }
 
+        /// <summary>Multiplies a value by 10 raised to a power; a negative power divides by its inverse, so an integer value does not become zero.</summary>
+        /// <param name="value">The value to be scaled.</param>
+        /// <param name="power">The power of 10.</param>
+        /// <returns>The scaled value.</returns>
+        private T MultiplyByPowerOfTen(T value, double power)
+        {
+            return power < 0
+                ? Operator<T>.Divide.Invoke(value, ChangeType(Math.Pow(10d, -power)))
+                : Operator<T>.Multiply.Invoke(value, ChangeType(Math.Pow(10d, power)));
+        }
+
         /// <summary>
         /// Scales a measurement to a relative prefix based on the ratio between their exponents.
         /// </summary>
@@ -297,12 +308,8 @@ namespace Galvetix
             }
 
             // The factor is 10 raised to the prefix gap times the unit exponent; moving 2 km² to
-            // metres uses 10^((3-0)*2), giving 2,000,000 m². A factor below one divides by its
-            // inverse, so an integer value does not become zero.
-            double power = (this.Unit.Prefix.Exponent - prefix.Exponent) * (double)this.Unit.Exponent;
-            T value = power < 0
-                ? Operator<T>.Divide.Invoke(this.Value, ChangeType(Math.Pow(10d, -power)))
-                : Operator<T>.Multiply.Invoke(this.Value, ChangeType(Math.Pow(10d, power)));
+            // metres uses 10^((3-0)*2), giving 2,000,000 m².
+            T value = MultiplyByPowerOfTen(this.Value, (this.Unit.Prefix.Exponent - prefix.Exponent) * (double)this.Unit.Exponent);
 
             // Only the prefix changes; name, exponent and inner unit are kept.
             return new Measure<T>(value, new Unit(prefix, this.Unit.Name, this.Unit.Exponent, this.Unit.InnerUnit));
@@ -344,12 +351,8 @@ namespace Galvetix
             }
 
             // The exponent difference runs the other way round from ScaleTo because an inner unit
-            // sits in the denominator of the compound unit; a factor below one divides by its
-            // inverse.
-            double power = (prefix.Exponent - innerUnit.Prefix.Exponent) * (double)innerUnit.Exponent;
-            T value = power < 0
-                ? Operator<T>.Divide.Invoke(this.Value, ChangeType(Math.Pow(10d, -power)))
-                : Operator<T>.Multiply.Invoke(this.Value, ChangeType(Math.Pow(10d, power)));
+            // sits in the denominator of the compound unit.
+            T value = MultiplyByPowerOfTen(this.Value, (prefix.Exponent - innerUnit.Prefix.Exponent) * (double)innerUnit.Exponent);
 
             // Only the matched inner unit is replaced; all other units keep their position and
             // prefix.

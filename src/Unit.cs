@@ -385,7 +385,8 @@ namespace Galvetix
             Unit xInnerUnitWithSameName = x.InnerUnits.Where(xiu => Equals(xiu, y, UnitFields.Prefix | UnitFields.Name)).FirstOrDefault();
             if (xInnerUnitWithSameName == null)
             {
-                // Only the combined term, with y's prefix and name, keeps y out, so km × m does not drop m.
+                // Only the combined term, with y's prefix and name, keeps y out, so km × m does not
+                // drop m.
                 if (!units.Exists(match => Equals(match, y, UnitFields.Prefix | UnitFields.Name)))
                 {
                     units.Add(new Unit(y.Prefix, y.Name, y.Exponent));
