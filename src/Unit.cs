@@ -270,15 +270,15 @@ namespace Galvetix
             {
                 if (x != null && y != null)
                 {
-                    if ((((int)fields) & 1) == 1 ? object.Equals(x.Prefix, y.Prefix) : true)
+                    if ((fields & UnitFields.Prefix) == UnitFields.Prefix ? object.Equals(x.Prefix, y.Prefix) : true)
                     {
-                        if ((((int)fields) & 2) == 2 ? string.Equals(x.Name, y.Name, StringComparison.InvariantCulture) : true)
+                        if ((fields & UnitFields.Name) == UnitFields.Name ? string.Equals(x.Name, y.Name, StringComparison.InvariantCulture) : true)
                         {
-                            if ((((int)fields) & 4) == 4 ? object.Equals(x.Exponent, y.Exponent) : true)
+                            if ((fields & UnitFields.Exponent) == UnitFields.Exponent ? object.Equals(x.Exponent, y.Exponent) : true)
                             {
                                 // With the InnerUnit bit set the chains are compared recursively;
                                 // otherwise the inner units are ignored.
-                                if ((((int)fields) & 8) == 8 ? !Unit.Equals(x.InnerUnit, y.InnerUnit) : false)
+                                if ((fields & UnitFields.InnerUnit) == UnitFields.InnerUnit ? !Unit.Equals(x.InnerUnit, y.InnerUnit) : false)
                                 {
                                     return false;
                                 }
@@ -498,8 +498,7 @@ namespace Galvetix
                 throw new ArgumentNullException("x or y");
             }
 
-            Unit inversedY = Reverse(y);
-            return Multiply(x, inversedY);
+            return Multiply(x, Reverse(y));
         }
 
         internal static Unit Reverse(Unit unit)
@@ -597,11 +596,11 @@ namespace Galvetix
         /// </summary>
         private static bool ContainsDuplicates(IEnumerable<Unit> units)
         {
-            var units2 = from u in units
-                         group u by u.Name into g
-                         select g;
+            var unitsByName = from u in units
+                              group u by u.Name into g
+                              select g;
 
-            var duplicates = from g in units2
+            var duplicates = from g in unitsByName
                              where g.Count() > 1
                              select g;
 

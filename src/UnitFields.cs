@@ -3,7 +3,7 @@ using System;
 namespace Galvetix
 {
     /// <summary>
-    /// The parts of a unit that Unit.Equals compares; Unit tests each bit by its value.
+    /// The parts of a unit that Unit.Equals compares, one bit each.
     /// </summary>
     [Flags]
     internal enum UnitFields
