@@ -256,9 +256,7 @@ namespace Galvetix
             }
 
             // perform comparison
-            int compare = Comparer<T>.Default.Compare(thisScaled.Value, otherScaled.Value);
-
-            return compare;
+            return Comparer<T>.Default.Compare(thisScaled.Value, otherScaled.Value);
         }
 
         /// <summary>Converts a value to the value type of the measure, using the underlying type of a nullable type.</summary>
@@ -266,10 +264,10 @@ namespace Galvetix
         /// <returns>The converted value.</returns>
         private T ChangeType(object value)
         {
-            Type maybeNullabe = Nullable.GetUnderlyingType(typeof(T));
+            Type underlyingType = Nullable.GetUnderlyingType(typeof(T));
             // Convert.ChangeType rejects Nullable types, so the underlying type is used; invariant
             // culture keeps the result independent of the thread's locale.
-            return (T)Convert.ChangeType(value, maybeNullabe == null ? typeof(T) : maybeNullabe, CultureInfo.InvariantCulture);
+            return (T)Convert.ChangeType(value, underlyingType == null ? typeof(T) : underlyingType, CultureInfo.InvariantCulture);
         }
 
         /// <summary>Multiplies a value by 10 raised to a power; a negative power divides by its inverse, so an integer value does not become zero.</summary>
@@ -541,16 +539,16 @@ namespace Galvetix
             }
 
             // synchronize outside units:
-            Unit commonOuteUnit = xs.InnerUnits.Where(iu => string.Equals(iu.Name, ys.Unit.Name, StringComparison.InvariantCulture)).FirstOrDefault();
+            Unit commonOuterUnit = xs.InnerUnits.Where(iu => string.Equals(iu.Name, ys.Unit.Name, StringComparison.InvariantCulture)).FirstOrDefault();
             // Covers a unit of y that appears as an inner unit of x, for example km on one side
             // and m/s on the other.
-            if (commonOuteUnit != null)
+            if (commonOuterUnit != null)
             {
-                xs = commonOuteUnit.Prefix.CompareTo(ys.Unit.Prefix) > 0
-                    ? xs.ScaleInnerUnitTo(commonOuteUnit, ys.Unit.Prefix): 
+                xs = commonOuterUnit.Prefix.CompareTo(ys.Unit.Prefix) > 0
+                    ? xs.ScaleInnerUnitTo(commonOuterUnit, ys.Unit.Prefix): 
                     xs;
-                ys = commonOuteUnit.Prefix.CompareTo(ys.Unit.Prefix) < 0
-                    ? ys.ScaleTo(commonOuteUnit.Prefix)
+                ys = commonOuterUnit.Prefix.CompareTo(ys.Unit.Prefix) < 0
+                    ? ys.ScaleTo(commonOuterUnit.Prefix)
                     : ys;
             }
 
