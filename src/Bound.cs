@@ -38,7 +38,6 @@ namespace Galvetix
         }
 
         [SuppressMessage("Microsoft.Design", "CA1062")]
-        [SuppressMessage("Microsoft.Design", "CA1062")]
         internal static Bound<T> Min<T>(Bound<T> x, Bound<T> y)
         {
             if (x == null || y == null)
@@ -50,7 +49,6 @@ namespace Galvetix
             return x.CompareTo(y) <= 0 ? x : y;
         }
 
-        [SuppressMessage("Microsoft.Design", "CA1062")]
         [SuppressMessage("Microsoft.Design", "CA1062")]
         internal static Bound<T> Max<T>(Bound<T> x, Bound<T> y)
         {

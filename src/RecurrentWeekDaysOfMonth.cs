@@ -51,8 +51,8 @@ namespace Galvetix
             int hashCode = 1078193480;
             // Each field is folded in by multiplying the running hash and adding its own hash, so
             // the order of the fields changes the result.
-            hashCode = hashCode * -1521134295 + ((System.Object)this.Position).GetHashCode();
-            hashCode = hashCode * -1521134295 + ((System.Object)this.WeekDays).GetHashCode();
+            hashCode = hashCode * -1521134295 + this.Position.GetHashCode();
+            hashCode = hashCode * -1521134295 + this.WeekDays.GetHashCode();
             hashCode = hashCode * -1521134295 + this.AnyWeekDays.GetHashCode();
             return hashCode;
         }

@@ -571,9 +571,7 @@ namespace Galvetix.Collections.Generic
 
                 // Cut-off instant: entries stamped at or before now minus the timeout are expired;
                 // with a 30 s timeout at 12:00:30 an entry stamped 12:00:00 is expired.
-                double secondsNegative = -1.0*Timeout.TotalSeconds;
-
-                return DateTimeOffset.Now.AddSeconds(secondsNegative);
+                return DateTimeOffset.Now.AddSeconds(-Timeout.TotalSeconds);
             }
         }
 
