@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 
 namespace System
 {
@@ -15,7 +16,7 @@ namespace System
             // for "never".
             if (timeOfDay >= TimeSpan.FromDays(1))
             {
-                return TimeSpan.FromMilliseconds(-1);
+                return Timeout.InfiniteTimeSpan;
             }
 
             // A negative time of day counts as due at once.
@@ -39,7 +40,7 @@ namespace System
         {
             if (timeOfDay >= TimeSpan.FromDays(1))
             {
-                return TimeSpan.FromMilliseconds(-1);
+                return Timeout.InfiniteTimeSpan;
             }
 
             if (timeOfDay < TimeSpan.Zero)

@@ -14,7 +14,7 @@ namespace Galvetix.Threading
         /// A period of -1 ms tells System.Threading.Timer not to repeat; each schedule is a single
         /// shot.
         /// </summary>
-        private readonly TimeSpan Infinite = TimeSpan.FromMilliseconds(-1);
+        private readonly TimeSpan Infinite = Timeout.InfiniteTimeSpan;
 
         private bool Disposed;
 
