@@ -253,7 +253,7 @@ namespace Galvetix.Data.Edm {
     public bool Equals(AuditEntity<TId, TCreatedBy, TCreatedOn, TUpdatedBy, TUpdatedOn, TDeletedBy, TDeletedOn> other) {
       // Two distinct entities are equal only when Id, PersistChange and all six audit values
       // match. Equal Ids alone are not enough.
-      return ReferenceEquals(this, other) ? true : other != null && object.Equals(this.Id, other.Id) && object.Equals(this.PersistChange, other.PersistChange) && object.Equals(this.CreatedBy, other.CreatedBy) && object.Equals(this.CreatedOn, other.CreatedOn) && object.Equals(this.UpdatedBy, other.UpdatedBy) && object.Equals(this.UpdatedOn, other.UpdatedOn) && object.Equals(this.DeletedBy, other.DeletedBy) && object.Equals(this.DeletedOn, other.DeletedOn);
+      return ReferenceEquals(this, other) || (other != null && object.Equals(this.Id, other.Id) && object.Equals(this.PersistChange, other.PersistChange) && object.Equals(this.CreatedBy, other.CreatedBy) && object.Equals(this.CreatedOn, other.CreatedOn) && object.Equals(this.UpdatedBy, other.UpdatedBy) && object.Equals(this.UpdatedOn, other.UpdatedOn) && object.Equals(this.DeletedBy, other.DeletedBy) && object.Equals(this.DeletedOn, other.DeletedOn));
     }
 
     /// <summary>
