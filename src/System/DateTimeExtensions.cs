@@ -10,8 +10,8 @@ namespace System
         /// </summary>
         public static TimeSpan SubtractWithDaylightTime(this DateTime instance, DateTime value)
         {
-            var localTime = instance.AsUniversalTime().ToUniversalTime();
-            return localTime.Subtract(value.AsUniversalTime().ToUniversalTime());
+            var universalTime = instance.AsUniversalTime().ToUniversalTime();
+            return universalTime.Subtract(value.AsUniversalTime().ToUniversalTime());
         }
 
         internal static DateTime AsLocalTime(this DateTime value)
